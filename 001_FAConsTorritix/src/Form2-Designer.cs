@@ -9,6 +9,268 @@ namespace FACons_Torritix
 {
     public partial class Form2 : System.Windows.Forms.Form
     {
+        private enum config_states { security, webPassword, advanced, bioDBlist, viewLogs, manageProgramExceptions, manageWebSites, cameraSettings, cameraProperties, recognitionPage, enhancedSecurityPage }
+
+        public static string baseFont = "Arial";
+        public static Color ButtonColor = Color.Black;
+        public static Color ButtonOverColor = Color.White;
+        public static Bitmap configButtonimg = FACons_Torritix.Properties.Resources.configButtonimg;
+        public static Bitmap configButtonimgOver = FACons_Torritix.Properties.Resources.configButtonimgOver;
+        public static Bitmap baseButtonimg140 = FACons_Torritix.Properties.Resources.baseButtonimg140;
+        public static Bitmap baseButtonimgOver140 = FACons_Torritix.Properties.Resources.baseButtonimgOver140;
+
+        // Security levels by slider position, and the locking and user presence times (seconds)
+        // by locking-time slider position.
+        private static readonly int[] secLevels = { 1, 2, 3, 5 };
+        private static readonly int[] lockingTimes = { 0, 5, 10, 15, 30, 60, 120, 300, 600 };
+        private static readonly int[] uppmTimes = { 30, 60, 120, 180, 300, 600, 900, 1200, 1800 };
+
+        private Form1 m_parent;
+        private config_states config_state = config_states.security;
+        private config_states prevconfig_state = config_states.security;
+        private bool hideMainButtons = false;
+        private int m_cur_seclevel, m_ini_seclevel, m_cur_lockingtime, m_ini_lockingtime, m_cur_uppmtime;
+        private bool m_uppmIsEdit, m_confirmingSecurityLevel, m_confirmingSecurityLevel2, m_confirmingLockingTime;
+        private bool m_ini_webPassword, m_ini_balloonMessages, m_ini_hideTrayIcon, m_ini_picturelog, m_ini_requirePasswords;
+        private int m_cur_recoStrength, m_ini_recoStrength, m_cur_secfac, m_ini_secfac;
+        private string m_ini_cameraName, m_cur_disableOnProgList, m_ini_disableOnProgList;
+        private bool m_cur_disableOnProg, m_ini_disableOnProg, m_cur_disableOnFullScreen, m_ini_disableOnFullScreen;
+        private Hashtable biodbNames, buttonModifiedList;
+        private ArrayList SSO_list;
+        private int webSitelist_curSel = -1;
+        private System.Threading.Thread cameraPropsThread;
+        private bool showVideo = false;
+
+        private Label topMsg, FAVersion_msg, mainMsg, hdr_1, hdr_2, hdr_3, hdr_4, hdr_5, seclevel_hdr1, webPassword_hdr1,
+            bioDBlist_hdr1, bioDBlist_hdr2, bioDBlist_hdr3, balloonMessages_hdr1, HideTrayIcon_hdr1, recoStrength_hdr1,
+            webSite_hdr1, requirePasswords_hdr1, picturelog_hdr1, secfac_hdr1, secfacPage_hdr1, addUser_hdr1, accounts_hdr1,
+            enhancedSecurity_hdr1, recognition_hdr1, hardware_hdr1, exceptions_hdr1, logs_hdr1, locktime_hdr1, locktime_hdr2, locktime_msg1;
+        private LinkLabel checkForUpdates_link, addUser_link, accounts_link, enhancedSecurity_link, recognition_link,
+            hardware_link1, hardware_link2, exceptions_link, logs_link, webSite_link, secfac_link;
+        private Button securityButton, webPasswordButton, advancedButton, okButton, cancelButton, loadDefaults_button1,
+            logDBlist_button1, button_1, button_2, button_3, webSitelist_button1, webSitelist_button2, learnButton;
+        private TextBox textBox_1, textBox_2, textBox_3;
+        private CheckBox checkBox_1, checkBox_2, uppm_enabled;
+        private GroupBox groupBox_1, webPassword_groupBox1, balloonMessages_groupBox1, HideTrayIcon_groupBox1, picturelog_groupBox1, requirePasswords_groupBox1;
+        private RadioButton radio_1, radio_2, webPassword_enable1, webPassword_enable2, balloonMessages_enable1, balloonMessages_enable2,
+            HideTrayIcon_enable1, HideTrayIcon_enable2, picturelog_enable1, picturelog_enable2, requirePasswords_enable1, requirePasswords_enable2;
+        private ListBox bioDBlist_list, webSitelist_list;
+        private GListBox logDBlist_list;
+        private ValueTrackBar seclevel_trackBar, locktime_trackBar, recoStrength_trackBar, secfac_trackBar;
+        private Timer timerSecLevel, timerDelayLocking;
+
+        // Sub-pages reuse the controls above under these names.
+        private ListBox progExlist_list, cameraSettings_list;
+        private Label progExlist_hdr1, progExlist_hdr2, progExlist_hdr3, progExlist_hdr4, cameraSettings_hdr1, cameraSettings_hdr2,
+            cameraSettings_hdr3, cameraProps_hdr1, cameraProps_hdr2, recognitionPage_hdr1, recognitionPage_hdr2, recognitionPage_hdr3,
+            enhancedSecurityPage_hdr1, enhancedSecurityPage_hdr2, enhancedSecurityPage_hdr3, logDBlist_hdr1, logDBlist_hdr2, logDBlist_hdr3;
+        private CheckBox progExlist_fullscreen, webSitelist_checkbox2;
+        private Button progExlist_button1;
+        private GroupBox progExlist_groupBox1;
+        private RadioButton progExlist_radio1, progExlist_radio2;
+        private TextBox progExlist_textbox1, webSitelist_textbox1, webSitelist_textbox2, webSitelist_textbox3;
+
+        public Form2( Form1 parent )
+        {
+            m_parent = parent;
+            InitializeComponent();
+            loadMainValues();
+            // The start page comes from the command line; a sub-page goes back to the security page.
+            config_state = (config_states)Form1.m_pageIndex;
+            if ( config_state > config_states.advanced && config_state <= config_states.enhancedSecurityPage )
+            {
+                hideMainButtons = true;
+                prevconfig_state = config_states.security;
+            }
+            pageInit();
+        }
+
+        private void InitializeComponent()
+        {
+            SuspendLayout();
+            AutoScaleMode = AutoScaleMode.None;
+            FormBorderStyle = FormBorderStyle.None;
+            StartPosition = FormStartPosition.Manual;
+            // Form1's bitmap shows wherever this form shows its background.
+            BackColor = TransparencyKey = Color.FromArgb( 230, 230, 230 );
+            FormClosed += new FormClosedEventHandler( Form2_FormClosed );
+
+            foreach ( Label l in new Label[] { topMsg = new Label(), FAVersion_msg = new Label(), mainMsg = new Label(), hdr_1 = new Label(), hdr_2 = new Label(),
+                hdr_3 = new Label(), hdr_4 = new Label(), hdr_5 = new Label(), seclevel_hdr1 = new Label(), webPassword_hdr1 = new Label(),
+                bioDBlist_hdr1 = new Label(), bioDBlist_hdr2 = new Label(), bioDBlist_hdr3 = new Label(), balloonMessages_hdr1 = new Label(),
+                HideTrayIcon_hdr1 = new Label(), recoStrength_hdr1 = new Label(), webSite_hdr1 = new Label(), requirePasswords_hdr1 = new Label(),
+                picturelog_hdr1 = new Label(), secfac_hdr1 = new Label(), secfacPage_hdr1 = new Label(), addUser_hdr1 = new Label(),
+                accounts_hdr1 = new Label(), enhancedSecurity_hdr1 = new Label(), recognition_hdr1 = new Label(), hardware_hdr1 = new Label(),
+                exceptions_hdr1 = new Label(), logs_hdr1 = new Label(), locktime_hdr1 = new Label(), locktime_hdr2 = new Label(), locktime_msg1 = new Label() } )
+            {
+                l.AutoSize = true;
+                l.MaximumSize = MySizedSize( 380, 0 );
+                Controls.Add( l );
+            }
+            topMsg.Font = new Font( baseFont, 18.0f, FontStyle.Bold, GraphicsUnit.Pixel );
+            topMsg.Click += new EventHandler( topMsg_Click );
+            mainMsg.Visible = false;
+
+            checkForUpdates_link = NewLink( checkForUpdates_link_LinkClicked );
+            addUser_link = NewLink( addUser_link_LinkClicked );
+            accounts_link = NewLink( accounts_link_LinkClicked );
+            enhancedSecurity_link = NewLink( enhancedSecurity_link_LinkClicked );
+            recognition_link = NewLink( recognition_link_LinkClicked );
+            hardware_link1 = NewLink( hardware_link1_LinkClicked );
+            hardware_link2 = NewLink( hardware_link2_LinkClicked );
+            exceptions_link = NewLink( exceptions_link_LinkClicked );
+            logs_link = NewLink( logs_link_LinkClicked );
+            webSite_link = NewLink( webSite_link_LinkClicked );
+            secfac_link = NewLink( secfac_link_LinkClicked );
+
+            securityButton = NewButton( securityButton_Click, configButtonimg, MySizedSize( 120, 36 ) );
+            securityButton.MouseEnter += new EventHandler( securityButton_MouseEnter );
+            securityButton.MouseLeave += new EventHandler( securityButton_MouseLeave );
+            webPasswordButton = NewButton( webPasswordButton_Click, configButtonimg, MySizedSize( 120, 36 ) );
+            webPasswordButton.Text = "Web Logins";
+            webPasswordButton.MouseEnter += new EventHandler( webPasswordButton_MouseEnter );
+            webPasswordButton.MouseLeave += new EventHandler( webPasswordButton_MouseLeave );
+            advancedButton = NewButton( advancedButton_Click, configButtonimg, MySizedSize( 120, 36 ) );
+            advancedButton.Text = "Advanced";
+            advancedButton.MouseEnter += new EventHandler( advancedButton_MouseEnter );
+            advancedButton.MouseLeave += new EventHandler( advancedButton_MouseLeave );
+            okButton = NewButton( okButton_Click, baseButtonimg140, new Size( 114, 30 ) );
+            cancelButton = NewButton( cancelButton_Click, baseButtonimg140, new Size( 114, 30 ) );
+            loadDefaults_button1 = NewButton( loadDefaults_button1_Click, baseButtonimg140, new Size( 114, 30 ) );
+            logDBlist_button1 = NewButton( logDBlist_button1_Click, baseButtonimg140, new Size( 114, 30 ) );
+            button_1 = NewButton( button_1_Click, baseButtonimg140, new Size( 114, 30 ) );
+            button_2 = NewButton( null, baseButtonimg140, new Size( 114, 30 ) );
+            button_3 = NewButton( null, baseButtonimg140, new Size( 114, 30 ) );
+            webSitelist_button1 = NewButton( null, baseButtonimg140, new Size( 114, 30 ) );
+            webSitelist_button2 = NewButton( null, baseButtonimg140, new Size( 114, 30 ) );
+            learnButton = NewButton( null, baseButtonimg140, new Size( 114, 30 ) );
+            learnButton.Visible = false;
+
+            foreach ( TextBox t in new TextBox[] { textBox_1 = new TextBox(), textBox_2 = new TextBox(), textBox_3 = new TextBox() } )
+            {
+                t.Size = MySizedSize( 160, 20 );
+                Controls.Add( t );
+            }
+            foreach ( CheckBox c in new CheckBox[] { checkBox_1 = new CheckBox(), checkBox_2 = new CheckBox(), uppm_enabled = new CheckBox() } )
+            {
+                c.Size = MySizedSize( 240, 20 );
+                Controls.Add( c );
+            }
+            uppm_enabled.Visible = false;
+
+            groupBox_1 = NewGroup( out radio_1, out radio_2 );
+            webPassword_groupBox1 = NewGroup( out webPassword_enable1, out webPassword_enable2 );
+            balloonMessages_groupBox1 = NewGroup( out balloonMessages_enable1, out balloonMessages_enable2 );
+            HideTrayIcon_groupBox1 = NewGroup( out HideTrayIcon_enable1, out HideTrayIcon_enable2 );
+            picturelog_groupBox1 = NewGroup( out picturelog_enable1, out picturelog_enable2 );
+            requirePasswords_groupBox1 = NewGroup( out requirePasswords_enable1, out requirePasswords_enable2 );
+
+            bioDBlist_list = new ListBox();
+            bioDBlist_list.SelectionMode = SelectionMode.MultiExtended;
+            webSitelist_list = new ListBox();
+            webSitelist_list.SelectedIndexChanged += new EventHandler( webSitelist_list_SelectedIndexChanged );
+            logDBlist_list = new GListBox();
+            Controls.AddRange( new Control[] { bioDBlist_list, webSitelist_list, logDBlist_list } );
+
+            seclevel_trackBar = NewSlider( 0, secLevels.Length - 1, seclevel_trackBar_ValueChanged );
+            locktime_trackBar = NewSlider( 0, lockingTimes.Length - 1, locktime_trackBar_ValueChanged );
+            recoStrength_trackBar = NewSlider( 0, 10, recoStrength_trackBar_ValueChanged );
+            secfac_trackBar = NewSlider( 0, 7, secfac_trackBar_ValueChanged );
+
+            timerSecLevel = new Timer();
+            timerSecLevel.Tick += new EventHandler( timerSecLevel_Tick );
+            timerDelayLocking = new Timer();
+            timerDelayLocking.Tick += new EventHandler( timerDelayLocking_Tick );
+            ResumeLayout( false );
+        }
+
+        private LinkLabel NewLink( LinkLabelLinkClickedEventHandler clicked )
+        {
+            LinkLabel link = new LinkLabel();
+            link.AutoSize = true;
+            link.LinkClicked += clicked;
+            Controls.Add( link );
+            return link;
+        }
+
+        private Button NewButton( EventHandler click, Bitmap image, Size size )
+        {
+            Button b = new Button();
+            b.Image = image;
+            b.Size = size;
+            b.FlatStyle = FlatStyle.Flat;
+            b.FlatAppearance.BorderSize = 0;
+            b.ForeColor = ButtonColor;
+            b.Font = new Font( baseFont, 13.0f, FontStyle.Bold, GraphicsUnit.Pixel );
+            if ( click != null )
+                b.Click += click;
+            Controls.Add( b );
+            return b;
+        }
+
+        private GroupBox NewGroup( out RadioButton first, out RadioButton second )
+        {
+            GroupBox g = new GroupBox();
+            g.Size = MySizedSize( 170, 20 );
+            g.Controls.Add( first = new RadioButton() );
+            g.Controls.Add( second = new RadioButton() );
+            first.Size = second.Size = MySizedSize( 80, 20 );
+            Controls.Add( g );
+            return g;
+        }
+
+        private ValueTrackBar NewSlider( int minimum, int maximum, ValueChangedEventHandler changed )
+        {
+            ValueTrackBar t = new ValueTrackBar();
+            t.Minimum = minimum;
+            t.Maximum = maximum;
+            t.ValueChanged += changed;
+            Controls.Add( t );
+            return t;
+        }
+
+        public static void CenterScreen( Form f )
+        {
+            Rectangle area = Screen.PrimaryScreen.WorkingArea;
+            f.Location = new Point( area.Left + ( area.Width - f.Width ) / 2, area.Top + ( area.Height - f.Height ) / 2 );
+        }
+
+        private int seclevel2sliderpos( int level )
+        {
+            return Math.Max( 0, Array.IndexOf( secLevels, level ) );
+        }
+
+        private int sliderpos2seclevel()
+        {
+            return secLevels[seclevel_trackBar.Value];
+        }
+
+        // The first position whose time is at least the given one, else the last.
+        private int lockingTime2SliderVal( int seconds )
+        {
+            int pos = 0;
+            while ( pos < lockingTimes.Length - 1 && lockingTimes[pos] < seconds )
+                pos++;
+            return pos;
+        }
+
+        private int SliderVal2lockingTime()
+        {
+            return lockingTimes[locktime_trackBar.Value];
+        }
+
+        private int SliderVal2uppmTime()
+        {
+            return uppmTimes[locktime_trackBar.Value];
+        }
+
+        private void setlocktime_trackBarLabels()
+        {
+            locktime_trackBar.Minimum = 0;
+            locktime_trackBar.Maximum = lockingTimes.Length - 1;
+            locktime_trackBar.TickFrequency = 1;
+        }
+
         /// <summary>
         /// Rebuilds the whole page from config_state. It hides every page control, puts each one
         /// back at its base position, and then shows only the controls of the current page.

@@ -12,6 +12,15 @@ namespace FACons_Torritix
 {
    public partial class Form2 : Form
    {
+      [System.Runtime.InteropServices.DllImport("user32.dll")]
+      private static extern Int16 GetAsyncKeyState(Keys vKey);
+      [System.Runtime.InteropServices.DllImport("user32.dll")]
+      private static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
+      [System.Runtime.InteropServices.DllImport("user32.dll")]
+      private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
+      [Flags]
+      private enum SWPFlags : uint { SWP_NOSIZE = 0x1, SWP_SHOWWINDOW = 0x40 }
+
       private void webPasswordButton_MouseLeave(object sender, EventArgs e)
       {
          ((Button)sender).ForeColor = ButtonColor;
@@ -164,13 +173,12 @@ namespace FACons_Torritix
            // diagnostics instead of opening the page and returns without changing config_state.
            if (ctrlkey == (Int32)(-32767) && altkey == (Int32)(-32767) && e.Button == System.Windows.Forms.MouseButtons.Right)
          {
-             // When this reports true the user is offered enabling and true is passed back;
-             // otherwise disabling is offered, with false.
+             // Production settings mean diagnostics are off, so enabling them leaves production.
              if (svif.IsConsumerProductionVars())
              {
                  if (MessageBox.Show(svif.callTRL("Do you wish to enable diagnostics?"), string.Format("Language {0}", svif.fgetLangId()), MessageBoxButtons.YesNo) == DialogResult.Yes)
                  {
-                     svif.SetConsumerProductionVars(true);
+                     svif.SetConsumerProductionVars(false);
                      MessageBox.Show(svif.callTRL("Diagnostics are now enabled."));
                  }
              }
@@ -178,7 +186,7 @@ namespace FACons_Torritix
              {
                  if (MessageBox.Show(svif.callTRL("Do you wish to disable diagnostics?"), "", MessageBoxButtons.YesNo) == DialogResult.Yes)
                  {
-                     svif.SetConsumerProductionVars(false);
+                     svif.SetConsumerProductionVars(true);
                      MessageBox.Show(svif.callTRL("Diagnostics are now disabled."));
                  }
              }
@@ -292,8 +300,7 @@ namespace FACons_Torritix
             }
             this.Cursor = oldCursor;
          }
-         // This tests the stored count, not the number of rows left after the per-user filter.
-         if (biodbnames == null || biodbnames.Count == 0)
+         if (bioDBlist_list.Items.Count == 0)
          {
             okButton.Enabled = false;
          }
@@ -449,12 +456,12 @@ namespace FACons_Torritix
          progExlist_list.SelectionMode = SelectionMode.One;
          progExlist_list.Items.Clear();
          ArrayList progex = svif.callReadConfigValueAL((uint)svif.reg.REG_DEVICENAMEEXCLUDE, (char)';');
+         m_cur_disableOnProgList = m_ini_disableOnProgList = "";
          if (progex != null)
          {
             // Builds the same "name;" form that formProgExListVar produces, so an unchanged list
             // compares equal. For example, "a.exe" and "b.exe" give "a.exe;b.exe;". Reordering
             // entries counts as a change.
-            m_cur_disableOnProgList = m_ini_disableOnProgList = "";
             for (int i = 0; i < progex.Count; i++)
                 m_ini_disableOnProgList += (string)progex[i] + ";";
             for (int i = 0; i < progex.Count; i++)
@@ -854,6 +861,8 @@ namespace FACons_Torritix
          secfac_trackBar.Visible = true;
          secfac_trackBar.Value = m_cur_secfac;
          setSecfacText();
+         secfac_link.Text = svif.callTRL("Help");
+         secfac_link.Visible = true;
 
          requirePasswords_hdr1.Text = svif.callTRL("Require Passwords:");
          requirePasswords_hdr1.Visible = true;
@@ -971,7 +980,297 @@ namespace FACons_Torritix
          }
          return true;
       }
+
+      private void manageWebSitesDoit()
+      {
+         SSO_list = svif.callLoadSSOListAL();
+         webSitelist_textbox1 = textBox_1;
+         webSitelist_textbox2 = textBox_2;
+         webSitelist_textbox3 = textBox_3;
+         webSitelist_checkbox2 = checkBox_2;
+         // Cleared before the list so that emptying it asks nothing.
+         webSitelist_curSel = -1;
+         webSitelist_list.Items.Clear();
+         for (int i = 0; i + (int)SSO_array.IDX.NUM_FIELDS <= SSO_list.Count; i += (int)SSO_array.IDX.NUM_FIELDS)
+            webSitelist_list.Items.Add(SSO_list[i + (int)SSO_array.IDX.LABEL]);
+         webSitelist_list.Visible = true;
+
+         bioDBlist_hdr1.Text = svif.callTRL("Manage My Websites");
+         bioDBlist_hdr1.Visible = true;
+         Label[] captions = { hdr_2, hdr_3, hdr_4 };
+         TextBox[] boxes = { webSitelist_textbox1, webSitelist_textbox2, webSitelist_textbox3 };
+         string[] texts = { "Title:", "User Name Field:", "Password Field:" };
+         for (int i = 0; i < 3; i++)
+         {
+            captions[i].Text = svif.callTRL(texts[i]);
+            captions[i].Location = MySizedPoint(77, 303 + 24 * i);
+            boxes[i].Location = MySizedPoint(220, 303 + 24 * i);
+            boxes[i].Clear();
+            captions[i].Visible = boxes[i].Visible = true;
+         }
+         webSitelist_checkbox2.Text = svif.callTRL("Exact Match");
+         webSitelist_checkbox2.Location = MySizedPoint(220, 375);
+         webSitelist_checkbox2.Checked = false;
+         webSitelist_checkbox2.Visible = true;
+      }
+
+      private void webSitelist_list_SelectedIndexChanged(object sender, EventArgs e)
+      {
+         int row = webSitelist_list.SelectedIndex;
+         if (row == webSitelist_curSel)
+            return;
+         // Kept edits keep their row selected.
+         if (!manageWebSitesAbortChangesMade(true))
+         {
+            webSitelist_list.SelectedIndex = webSitelist_curSel;
+            return;
+         }
+         webSitelist_curSel = row;
+         if (row < 0)
+            return;
+         row *= (int)SSO_array.IDX.NUM_FIELDS;
+         webSitelist_textbox1.Text = (String)SSO_list[row + (int)SSO_array.IDX.LABEL];
+         webSitelist_textbox2.Text = (String)SSO_list[row + (int)SSO_array.IDX.USERNAMEOBJECT];
+         webSitelist_textbox3.Text = (String)SSO_list[row + (int)SSO_array.IDX.PASSWORDOBJECT];
+         webSitelist_checkbox2.Checked = (String)SSO_list[row + (int)SSO_array.IDX.EXACTMATCH] == "1";
+      }
       #endregion
+
+      #region MAINPAGES
+      private bool loadRadio(RadioButton on, RadioButton off, svif.reg id)
+      {
+         bool b = svif.callReadConfigBool((uint)id) == 1;
+         on.Checked = b;
+         off.Checked = !b;
+         return b;
+      }
+
+      /// <summary>
+      /// Loads the main pages' settings. Levels and times are taken as the slider shows them.
+      /// </summary>
+      private void loadMainValues()
+      {
+         m_cur_seclevel = m_ini_seclevel = secLevels[seclevel2sliderpos(svif.callReadConfigInt((uint)svif.reg.REG_SECLEVEL))];
+         m_cur_lockingtime = m_ini_lockingtime = lockingTimes[lockingTime2SliderVal(svif.callReadConfigInt((uint)svif.reg.REG_LOCKINGTIME))];
+         m_ini_webPassword = loadRadio(webPassword_enable1, webPassword_enable2, svif.reg.REG_WEBPASSWORD);
+         m_ini_balloonMessages = loadRadio(balloonMessages_enable1, balloonMessages_enable2, svif.reg.REG_BALLOONMESSAGES);
+         // HideTrayIcon_enable1 is "Disable": checked means the icon is hidden.
+         m_ini_hideTrayIcon = loadRadio(HideTrayIcon_enable1, HideTrayIcon_enable2, svif.reg.REG_HIDETRAYICON);
+         m_ini_picturelog = loadRadio(picturelog_enable1, picturelog_enable2, svif.reg.REG_PICTURELOG);
+         m_ini_requirePasswords = loadRadio(requirePasswords_enable1, requirePasswords_enable2, svif.reg.REG_REQUIREPASSWORDS);
+      }
+
+      private bool ChangesHaveBeenMade()
+      {
+         return m_cur_seclevel != m_ini_seclevel || m_cur_lockingtime != m_ini_lockingtime ||
+                webPassword_enable1.Checked != m_ini_webPassword || balloonMessages_enable1.Checked != m_ini_balloonMessages ||
+                HideTrayIcon_enable1.Checked != m_ini_hideTrayIcon || picturelog_enable1.Checked != m_ini_picturelog ||
+                requirePasswords_enable1.Checked != m_ini_requirePasswords;
+      }
+
+      private bool saveRadio(RadioButton on, bool ini, svif.reg id)
+      {
+         if (on.Checked == ini)
+            return false;
+         svif.callWriteConfigValue((uint)id, on.Checked ? "true" : "false");
+         return true;
+      }
+
+      private void saveMainValues()
+      {
+         bool b = false;
+         if (m_cur_seclevel != m_ini_seclevel)
+         {
+            svif.callWriteConfigInt((uint)svif.reg.REG_SECLEVEL, m_cur_seclevel);
+            b = true;
+         }
+         if (m_cur_lockingtime != m_ini_lockingtime)
+         {
+            svif.callWriteConfigInt((uint)svif.reg.REG_LOCKINGTIME, m_cur_lockingtime);
+            b = true;
+         }
+         b |= saveRadio(webPassword_enable1, m_ini_webPassword, svif.reg.REG_WEBPASSWORD);
+         b |= saveRadio(balloonMessages_enable1, m_ini_balloonMessages, svif.reg.REG_BALLOONMESSAGES);
+         b |= saveRadio(HideTrayIcon_enable1, m_ini_hideTrayIcon, svif.reg.REG_HIDETRAYICON);
+         b |= saveRadio(picturelog_enable1, m_ini_picturelog, svif.reg.REG_PICTURELOG);
+         b |= saveRadio(requirePasswords_enable1, m_ini_requirePasswords, svif.reg.REG_REQUIREPASSWORDS);
+         if (b)
+            svif.callCommitChanges((int)svif.CommitChangesType.ChangedNoUpdate);
+      }
+
+      private void closeConsole()
+      {
+         Close();
+         m_parent.Close();
+      }
+
+      private void setgoback(ref bool b)
+      {
+         b = config_state != prevconfig_state;
+         config_state = prevconfig_state;
+         hideMainButtons = false;
+      }
+
+      // Goes back to the previous page when ok is true.
+      private void goBackIf(bool ok)
+      {
+         bool b = false;
+         if (ok)
+            setgoback(ref b);
+         if (b)
+            pageInit();
+      }
+
+      private void okButton_Click(object sender, EventArgs e)
+      {
+         switch (config_state)
+         {
+            case config_states.bioDBlist:
+               bioDBlistDoDelete();
+               break;
+            case config_states.viewLogs:
+               goBackIf(true);
+               break;
+            case config_states.manageProgramExceptions:
+               goBackIf(progExlistDoApply());
+               break;
+            case config_states.manageWebSites:
+               goBackIf(manageWebSitesDoApply());
+               break;
+            case config_states.cameraSettings:
+               goBackIf(cameraSettingsDoApply());
+               break;
+            case config_states.cameraProperties:
+               cameraPropsEnd();
+               goBackIf(true);
+               break;
+            case config_states.recognitionPage:
+               goBackIf(recognitionPageDoApply());
+               break;
+            case config_states.enhancedSecurityPage:
+               goBackIf(enhancedSecurityPageDoApply());
+               break;
+            default:
+               saveMainValues();
+               closeConsole();
+               break;
+         }
+      }
+
+      private void cancelButton_Click(object sender, EventArgs e)
+      {
+         switch (config_state)
+         {
+            case config_states.bioDBlist:
+            case config_states.viewLogs:
+               goBackIf(true);
+               break;
+            case config_states.manageProgramExceptions:
+               goBackIf(progExlistAbortChangesMade());
+               break;
+            case config_states.manageWebSites:
+               goBackIf(manageWebSitesAbortChangesMade(false));
+               break;
+            case config_states.cameraSettings:
+               goBackIf(cameraSettingsAbortChangesMade());
+               break;
+            case config_states.cameraProperties:
+               cameraPropsEnd();
+               goBackIf(true);
+               break;
+            case config_states.recognitionPage:
+               goBackIf(recognitionPageAbortChangesMade());
+               break;
+            case config_states.enhancedSecurityPage:
+               goBackIf(enhancedSecurityPageAbortChangesMade());
+               break;
+            default:
+               if (ChangesHaveBeenMade() == false || MessageBox.Show(svif.callTRL("Do you want to discard changes made?"),
+                       svif.callTRL("Confirm Cancel"), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation,
+                       MessageBoxDefaultButton.Button2) != DialogResult.No)
+               {
+                  closeConsole();
+               }
+               break;
+         }
+      }
+
+      private bool confirmKeep(string question)
+      {
+         return MessageBox.Show(svif.callTRL(question), svif.callTRL("Confirm"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes;
+      }
+
+      private void timerSecLevel_Tick(object sender, EventArgs e)
+      {
+         timerSecLevel.Stop();
+         // No further confirmation starts while this one is answered or the slider is put back.
+         m_confirmingSecurityLevel = m_confirmingSecurityLevel2 = true;
+         if ((m_cur_seclevel == 5 || m_cur_seclevel == 1) && !confirmKeep("Do you want to keep this security level?"))
+            seclevel_trackBar.Value = seclevel2sliderpos(m_ini_seclevel);
+         m_confirmingSecurityLevel = m_confirmingSecurityLevel2 = false;
+      }
+
+      private void timerDelayLocking_Tick(object sender, EventArgs e)
+      {
+         timerDelayLocking.Stop();
+         m_confirmingLockingTime = true;
+         if (m_cur_lockingtime == 0 && !confirmKeep("Do you want to keep a locking time of 0?"))
+            locktime_trackBar.Value = lockingTime2SliderVal(m_ini_lockingtime);
+         m_confirmingLockingTime = false;
+      }
+
+      private void loadDefaults_button1_Click(object sender, EventArgs e)
+      {
+         if (MessageBox.Show(svif.callTRL("Do you want to load the default settings?"), svif.callTRL("Load Defaults"),
+                 MessageBoxButtons.YesNo) == DialogResult.Yes)
+         {
+            svif.callLoadDefaults();
+            svif.callCommitChanges((int)svif.CommitChangesType.ChangedNoUpdate);
+            loadMainValues();
+            pageInit();
+         }
+      }
+      #endregion
+
+      private bool callValidateFaceOn(svif.ValidateCallerType caller)
+      {
+         if (svif.ValidateFaceOn(caller))
+            return true;
+         MessageBox.Show(svif.callTRL("Your face was not recognized."), svif.callTRL("Access Denied"));
+         return false;
+      }
+
+      private void secfac_trackBar_ValueChanged(object sender, decimal value)
+      {
+         m_cur_secfac = secfac_trackBar.Value;
+         setSecfacText();
+      }
+
+      private void logDBlist_button1_Click(object sender, EventArgs e)
+      {
+         if (config_state == config_states.viewLogs)
+         {
+            if (MessageBox.Show(svif.callTRL("Are you sure you want to delete the usage log?"), svif.callTRL("Confirm Delete"),
+                    MessageBoxButtons.YesNo) == DialogResult.Yes)
+            {
+               svif.callDeleteAuditLog();
+               logDBlist_list.Items.Clear();
+            }
+         }
+         else if (progExlist_list.SelectedIndex >= 0)
+         {
+            progExlist_list.Items.RemoveAt(progExlist_list.SelectedIndex);
+         }
+      }
+
+      private void button_1_Click(object sender, EventArgs e)
+      {
+         if (progExlist_textbox1.Text != "")
+         {
+            progExlist_list.Items.Add(progExlist_textbox1.Text);
+            progExlist_textbox1.Clear();
+         }
+      }
    }
 
 }
