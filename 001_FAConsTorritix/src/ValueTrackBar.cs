@@ -12,11 +12,14 @@ namespace FACons_Torritix
     {
         public new event ValueChangedEventHandler ValueChanged;
 
-        protected override void OnValueChanged(EventArgs e)
+        public ValueTrackBar()
         {
-            base.OnValueChanged(e);
-            if (ValueChanged != null)
-                ValueChanged(this, Value);
+            // Mono raises the base event without calling OnValueChanged.
+            base.ValueChanged += delegate(object sender, EventArgs e)
+            {
+                if (ValueChanged != null)
+                    ValueChanged(this, Value);
+            };
         }
     }
 }

@@ -2,7 +2,7 @@
 // contain. Each call prints one line "engine: ..." and does only what the console can see of it.
 using System;
 using System.IO;
-using System.Windows.Forms;
+using System.Runtime.InteropServices;
 using Microsoft.Win32;
 
 namespace EngineStub
@@ -63,16 +63,48 @@ namespace EngineStub
             return "";
         }
 
-        // The camera driver's property sheet, closed by the user.
+        // The camera driver's property sheet: a plain X window captioned "Properties", closed by
+        // the user. It draws nothing, so no GDI+ call runs on this thread, which the console aborts.
         public static void ShowCameraProperties(IntPtr owner)
         {
             Log("camera properties {0}", owner);
-            using (Form sheet = new Form())
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            IntPtr sheet = XCreateSimpleWindow(display, XDefaultRootWindow(display), 0, 0, 300, 200, 0, IntPtr.Zero, new IntPtr(0xe0e0e0));
+            IntPtr close = XInternAtom(display, "WM_DELETE_WINDOW", false);
+            long[] e = new long[24];
+            try
             {
-                sheet.Text = "Properties";
-                sheet.ClientSize = new System.Drawing.Size(300, 200);
-                sheet.ShowDialog();
+                XStoreName(display, sheet, "Properties");
+                XSetWMProtocols(display, sheet, ref close, 1);
+                XMapWindow(display, sheet);
+                XFlush(display);
+                // ClientMessage (33) carrying WM_DELETE_WINDOW in its first data word.
+                while ((int)e[0] != 33 || e[7] != (long)close)
+                {
+                    if (XPending(display) > 0)
+                        XNextEvent(display, e);
+                    else
+                        System.Threading.Thread.Sleep(50);
+                }
+            }
+            finally
+            {
+                XDestroyWindow(display, sheet);
+                XCloseDisplay(display);
             }
         }
+
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")] static extern IntPtr XCreateSimpleWindow(IntPtr display, IntPtr parent, int x, int y, uint width, uint height, uint border, IntPtr borderPixel, IntPtr background);
+        [DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")] static extern int XStoreName(IntPtr display, IntPtr window, string name);
+        [DllImport("libX11.so.6")] static extern int XSetWMProtocols(IntPtr display, IntPtr window, ref IntPtr protocols, int count);
+        [DllImport("libX11.so.6")] static extern int XMapWindow(IntPtr display, IntPtr window);
+        [DllImport("libX11.so.6")] static extern int XFlush(IntPtr display);
+        [DllImport("libX11.so.6")] static extern int XPending(IntPtr display);
+        [DllImport("libX11.so.6")] static extern int XNextEvent(IntPtr display, long[] e);
+        [DllImport("libX11.so.6")] static extern int XDestroyWindow(IntPtr display, IntPtr window);
+        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
     }
 }
