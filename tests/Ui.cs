@@ -14,7 +14,7 @@ using Microsoft.Win32;
 // the configuration store, and programs the console starts.
 static class Ui
 {
-    public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+    public static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Ui).Assembly.Location), "../../../.."));
     public static readonly string Bin = Path.Combine(Root, "001_FAConsTorritix/bin/Debug/net48");
     public static Queue<DialogResult> Answers = new Queue<DialogResult>();
     public static List<string> Asked = new List<string>();
@@ -114,6 +114,13 @@ static class Ui
         LinkLabel l = Get<LinkLabel>(f, link);
         typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic)
             .Invoke(l, new object[] { new LinkLabelLinkClickedEventArgs(l.Links[0], button) });
+    }
+
+    public static object[] Items(ListBox list)
+    {
+        object[] items = new object[list.Items.Count];
+        list.Items.CopyTo(items, 0);
+        return items;
     }
 
     public static string State(Form2 f)
