@@ -18,15 +18,19 @@ public class SubPageTests
     {
         Ui.Run(() =>
         {
-            Ui.Set(svif.reg.REG_BIODBNAMES, new[] { Me, "otherdom\\x" });
+            Ui.Set(svif.reg.REG_BIODBNAMES, new[] { Me, "otherdom\\x", "otherdom\\y" });
             Form2 f = Ui.Open(2);
+            Ui.Link(f, "exceptions_link");
+            Ui.Click(f, "cancelButton");
             Ui.Link(f, "accounts_link");
             ListBox list = Ui.Get<ListBox>(f, "bioDBlist_list");
-            Assert.Equal(new object[] { svif.callGetFullName(Environment.UserName), "otherdom\\x" }, Ui.Items(list));
+            Assert.Equal(new object[] { svif.callGetFullName(Environment.UserName), "otherdom\\x", "otherdom\\y" }, Ui.Items(list));
             Ui.Click(f, "okButton");
             Assert.Equal("Please select one or more users in the list", Ui.Asked[0]);
             list.SetSelected(1, true);
+            list.SetSelected(2, true);
             Ui.Click(f, "okButton");
+            Assert.Equal("Are you sure you want to delete data for 2 users?", Ui.Asked[1]);
             Assert.Equal(new[] { Me }, (string[])Ui.Stored(svif.reg.REG_BIODBNAMES));
             Assert.Single(list.Items);
             Assert.Contains("engine: commit 1", Ui.Out.ToString());

@@ -166,7 +166,6 @@ namespace FACons_Torritix
             requirePasswords_groupBox1 = NewGroup( out requirePasswords_enable1, out requirePasswords_enable2 );
 
             bioDBlist_list = new ListBox();
-            bioDBlist_list.SelectionMode = SelectionMode.MultiExtended;
             webSitelist_list = new ListBox();
             webSitelist_list.SelectedIndexChanged += new EventHandler( webSitelist_list_SelectedIndexChanged );
             logDBlist_list = new GListBox();

@@ -307,6 +307,7 @@ namespace FACons_Torritix
 
 
          bioDBlist_list.Visible = true;
+         bioDBlist_list.SelectionMode = SelectionMode.MultiExtended;
          bioDBlist_hdr1.Text = svif.callTRL("Biometrics: View or Delete Enrollment");
          bioDBlist_hdr1.Visible = true;
          bioDBlist_hdr2.Text = svif.callTRL("(This will not remove Vista User Accounts)");
