@@ -40,6 +40,10 @@ namespace FACons_Torritix
         private int webSitelist_curSel = -1;
         private System.Threading.Thread cameraPropsThread;
         private bool showVideo = false;
+        // Made once: pageInit and the program exceptions page put these on every visit.
+        private readonly Font button_1Font = new Font( baseFont, 14.0f, FontStyle.Bold, GraphicsUnit.Pixel ),
+            progExlist_button1Font = new Font( baseFont, 11.0f, FontStyle.Bold, GraphicsUnit.Pixel ),
+            progExlist_textbox1Font = new Font( baseFont, 12.0f, FontStyle.Regular, GraphicsUnit.Pixel );
 
         private Label topMsg, FAVersion_msg, mainMsg, hdr_1, hdr_2, hdr_3, hdr_4, hdr_5, seclevel_hdr1, webPassword_hdr1,
             bioDBlist_hdr1, bioDBlist_hdr2, bioDBlist_hdr3, balloonMessages_hdr1, HideTrayIcon_hdr1, recoStrength_hdr1,
@@ -285,9 +289,9 @@ namespace FACons_Torritix
             this.okButton.Enabled = true;
             this.okButton.Text = svifNS.svif.callTRL( "&OK" );
             this.textBox_1.Enabled = this.textBox_2.Enabled = this.textBox_3.Enabled = true;
-            // GraphicsUnit.Pixel makes 14 a device-pixel size. It is not passed through the 1.25
-            // scale that the layout uses.
-            this.button_1.Font = new Font( baseFont, 14.0f, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel, (byte)0 );
+            // GraphicsUnit.Pixel makes button_1Font's 14 a device-pixel size. It is not passed
+            // through the 1.25 scale that the layout uses.
+            this.button_1.Font = button_1Font;
 
             // Hide everything first so that controls from the previously shown page never stay
             // visible. Each case of the switch below turns on only its own controls.

@@ -137,10 +137,11 @@ namespace FACons_Torritix
          // -32767.
          ctrlkey = Convert.ToInt32(temp.ToString());
          altkey = Convert.ToInt32(GetAsyncKeyState(Keys.Menu).ToString());
-         // GetAsyncKeyState returns a signed 16-bit state. -32767 is 0x8001: the key-down bit plus
-         // the pressed-since-last-query bit. A key held down but already queried reads -32768 and
-         // does not match. Ctrl+Alt+right-click therefore leaves this page unopened.
-         if (ctrlkey == (Int32)(-32767) && altkey == (Int32)(-32767) && e.Button == System.Windows.Forms.MouseButtons.Right)
+         // GetAsyncKeyState returns a signed 16-bit state. Its 0x8000 bit is the key-down bit; the
+         // low, pressed-since-last-query bit is clear for a key held down but already queried
+         // (-32768), so only the key-down bit is tested. Ctrl+Alt+right-click therefore leaves
+         // this page unopened.
+         if ((ctrlkey & 0x8000) != 0 && (altkey & 0x8000) != 0 && e.Button == System.Windows.Forms.MouseButtons.Right)
          {
             return;
          }
@@ -171,7 +172,7 @@ namespace FACons_Torritix
 
            // Same Ctrl+Alt+right-click test as on the enhanced security link. Here it toggles
            // diagnostics instead of opening the page and returns without changing config_state.
-           if (ctrlkey == (Int32)(-32767) && altkey == (Int32)(-32767) && e.Button == System.Windows.Forms.MouseButtons.Right)
+           if ((ctrlkey & 0x8000) != 0 && (altkey & 0x8000) != 0 && e.Button == System.Windows.Forms.MouseButtons.Right)
          {
              // Production settings mean diagnostics are off, so enabling them leaves production.
              if (svif.IsConsumerProductionVars())
@@ -376,7 +377,11 @@ namespace FACons_Torritix
          // Images are scaled into tiles that match the 60-pixel row height set above.
          imageList.ImageSize = new Size(logDBlist_list.ItemHeight, logDBlist_list.ItemHeight); // 60x60
          imageList.ColorDepth = ColorDepth.Depth24Bit;
-         imageList.Images.Add(Properties.Resources.Sphere);
+         // Once its handle is made, the list copies each image as it is added (Mono copies no
+         // sooner), so each bitmap is disposed right after Add and no snapshot file stays open.
+         IntPtr imageListHandle = imageList.Handle;
+         using (Bitmap sphere = Properties.Resources.Sphere) imageList.Images.Add(sphere);
+         logDBlist_list.ImageList?.Dispose();
          logDBlist_list.ImageList = imageList;
          logDBlist_list.SelectionMode = SelectionMode.One;
 
@@ -399,6 +404,7 @@ namespace FACons_Torritix
                   // Sphere and two snapshots loaded, the next one gets 3.
                   Img = imageList.Images.Count;
                   imageList.Images.Add(bmpImage);
+                  bmpImage.Dispose();
                }
                logDBlist_list.Items.Add(new GListBox.GListBoxItem(usrname, Img));
             }
@@ -510,13 +516,13 @@ namespace FACons_Torritix
          progExlist_button1.Location = MySizedPoint(270, 345);
          progExlist_button1.MinimumSize = progExlist_button1.Size = new Size(80, 24);
          progExlist_button1.TextAlign = ContentAlignment.TopCenter;
-         button_1.Font = new System.Drawing.Font(Form2.baseFont, 11, FontStyle.Bold, GraphicsUnit.Pixel, ((Byte)(0)));
+         button_1.Font = progExlist_button1Font;
 
          progExlist_textbox1.Visible = true;
          progExlist_textbox1.Location = MySizedPoint(77, 345);
          progExlist_textbox1.Size = new Size(200, 20);
          progExlist_textbox1.MaximumSize = new Size(0, 0);
-         progExlist_textbox1.Font = new Font(baseFont, 12, FontStyle.Regular, GraphicsUnit.Pixel, ((Byte)(0)));
+         progExlist_textbox1.Font = progExlist_textbox1Font;
 
          progExlist_list.Focus();
       }
@@ -708,7 +714,6 @@ namespace FACons_Torritix
             }
          }
          String s = svif.callReadConfigValue((uint)svif.reg.REG_CAMERAFAMILY);
-         m_ini_cameraName = s;
          // An empty or unknown configured name falls back to "First Available" at index 0.
          // FindStringExact ignores case.
          if (cameraSettings_list.FindStringExact(s) < 0)
@@ -719,6 +724,9 @@ namespace FACons_Torritix
          {
             cameraSettings_list.SelectedIndex = cameraSettings_list.FindStringExact(s);
          }
+         // Apply and Back compare with the entry shown, so an unplugged camera or a name that
+         // differs in case is not rewritten unless another entry is picked.
+         m_ini_cameraName = cameraSettings_list.SelectedIndex == 0 ? "" : cameraSettings_list.SelectedItem.ToString();
 
          cameraSettings_list.Visible = true;
          cameraSettings_hdr1.Text = svif.callTRL("Camera Selection");

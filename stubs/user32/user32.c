@@ -15,9 +15,11 @@ static Display *display(void)
     return d;
 }
 
-/* 0x8001 while VK_CONTROL (0x11) or VK_MENU (0x12) is held down, else 0. */
+/* While VK_CONTROL (0x11) or VK_MENU (0x12) is held down: 0x8001 at the first query since it
+   went down, 0x8000 after that; else 0. */
 short GetAsyncKeyState(int vk)
 {
+    static int queried[2];
     KeySym syms[2];
     char keys[32];
     int i;
@@ -27,9 +29,13 @@ short GetAsyncKeyState(int vk)
     XQueryKeymap(display(), keys);
     for (i = 0; i < 2; i++) {
         KeyCode kc = XKeysymToKeycode(display(), syms[i]);
-        if (kc && (keys[kc / 8] & (1 << (kc % 8))))
-            return (short)0x8001;
+        if (kc && (keys[kc / 8] & (1 << (kc % 8)))) {
+            short state = queried[vk - 0x11] ? (short)0x8000 : (short)0x8001;
+            queried[vk - 0x11] = 1;
+            return state;
+        }
     }
+    queried[vk - 0x11] = 0;
     return 0;
 }
 
