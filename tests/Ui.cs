@@ -15,7 +15,7 @@ using Microsoft.Win32;
 static class Ui
 {
     public static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Ui).Assembly.Location), "../../../.."));
-    public static readonly string Bin = Path.Combine(Root, "001_FAConsTorritix/bin/Debug/net48");
+    public static readonly string Bin = Path.Combine(Root, "FACons_Torritix/bin/Debug/net48");
     public static Queue<DialogResult> Answers = new Queue<DialogResult>();
     public static List<string> Asked = new List<string>();
     public static StringWriter Out;
