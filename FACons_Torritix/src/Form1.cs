@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Windows.Forms;
-using System.Security.Principal;
 
 namespace FACons_Torritix
 {
@@ -39,7 +37,7 @@ namespace FACons_Torritix
             try
             {
                 newBitmap = FACons_Torritix.Properties.Resources.guiBG;
-                SetBitmap(newBitmap, (byte)255);
+                SetBitmap(newBitmap, 255);
 
                 ctlForm = new Form2(this);
                 // The control form sits on top of this window and is kept at its location by

@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Collections;
 using System.Drawing;
-using Microsoft.Win32;
-using System.Security.Cryptography;
 
 namespace FACons_Torritix
 {
@@ -705,7 +703,7 @@ namespace FACons_Torritix
                     hardware_link1.Text = svifNS.svif.callTRL( "Camera Selection" );
                     hardware_link1.Visible = true;
                     // Camera Properties is enabled only when the security level is above 1.
-                    hardware_link2.Enabled = m_cur_seclevel > 1;
+                    hardware_link2.Enabled = m_cur_seclevel > (int)svifNS.svif.SecurityLevelType.Disabled;
                     hardware_link2.Text = svifNS.svif.callTRL( "Camera Properties" );
                     hardware_link2.Visible = true;
                     loadDefaults_button1.Visible = true;
@@ -803,8 +801,7 @@ namespace FACons_Torritix
         {
             // Scales a design-time value by 1.25 and truncates it. For example, 75 becomes 93,
             // because 93.75 is truncated.
-            x = (int)( x * 1.25 );
-            return x;
+            return (int)( x * 1.25 );
         }
         /// <summary>
         /// Converts a design-time coordinate to the 1.25-scaled layout, truncating both parts. For
@@ -813,9 +810,8 @@ namespace FACons_Torritix
         public static Point MySizedPoint( int x, int y )
         {
             x = (int)( x * 1.25 );
-            y = ( int )( ( int )y*1.25 );
-            Point p = new Point( x, y );
-            return p;
+            y = (int)( y * 1.25 );
+            return new Point( x, y );
         }
         /// <summary>
         /// Same 1.25 scale for sizes. For example, 363 x 69 becomes 453 x 86.
@@ -823,9 +819,8 @@ namespace FACons_Torritix
         public static Size MySizedSize( int x, int y )
         {
             x = (int)( x * 1.25 );
-            y = ( int )( ( int )y * 1.25 );
-            Size s = new Size( x, y );
-            return s;
+            y = (int)( y * 1.25 );
+            return new Size( x, y );
         }
         /// <summary>
         /// Moves the link right so it clears a long header label. A header of 16 or more characters

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Resources;
 using System.Threading;
 
 using svifNS;
@@ -51,7 +49,7 @@ namespace FACons_Torritix
          if (m_cur_seclevel != sliderpos2seclevel())
          {
             m_cur_seclevel = sliderpos2seclevel();
-            if (m_cur_seclevel == 5) // high
+            if (m_cur_seclevel == (int)svif.SecurityLevelType.Continuous) // high
             {
                if (!m_confirmingSecurityLevel)
                {
@@ -60,7 +58,7 @@ namespace FACons_Torritix
                   timerSecLevel.Start();
                }
             }
-            else if (m_cur_seclevel == 1) // low
+            else if (m_cur_seclevel == (int)svif.SecurityLevelType.Disabled) // low
             {
                if (!m_confirmingSecurityLevel2)
                {
@@ -128,15 +126,8 @@ namespace FACons_Torritix
 
       private void enhancedSecurity_link_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
       {
-         Int32 ctrlkey;
-         Int32 altkey;
-         Int16 temp;
-
-         temp = GetAsyncKeyState(Keys.ControlKey);
-         // The string round trip gives the same signed value as a plain cast, e.g. -32767 stays
-         // -32767.
-         ctrlkey = Convert.ToInt32(temp.ToString());
-         altkey = Convert.ToInt32(GetAsyncKeyState(Keys.Menu).ToString());
+         Int32 ctrlkey = GetAsyncKeyState(Keys.ControlKey);
+         Int32 altkey = GetAsyncKeyState(Keys.Menu);
          // GetAsyncKeyState returns a signed 16-bit state. Its 0x8000 bit is the key-down bit; the
          // low, pressed-since-last-query bit is clear for a key held down but already queried
          // (-32768), so only the key-down bit is tested. Ctrl+Alt+right-click therefore leaves
@@ -154,13 +145,8 @@ namespace FACons_Torritix
 
       private void recognition_link_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
       {
-         Int32 ctrlkey;
-         Int32 altkey;
-         Int16 temp;
-
-         temp = GetAsyncKeyState(Keys.ControlKey);
-         ctrlkey = Convert.ToInt32(temp.ToString());
-         altkey = Convert.ToInt32(GetAsyncKeyState(Keys.Menu).ToString());
+         Int32 ctrlkey = GetAsyncKeyState(Keys.ControlKey);
+         Int32 altkey = GetAsyncKeyState(Keys.Menu);
 
          // This check comes before the key gesture, so non-administrators can neither open the
          // page nor reach the diagnostics toggle.
@@ -286,17 +272,17 @@ namespace FACons_Torritix
                }
                if (useit)
                {
-                  string displayName1 = (string)biodbnames[r];
-                  string namedomain = displayName1.Substring(0, displayName1.IndexOf('\\')).ToLower();
+                  string displayName = (string)biodbnames[r];
+                  string namedomain = displayName.Substring(0, displayName.IndexOf('\\')).ToLower();
                   if (namedomain == curdomain)
                   {
-                     displayName1 = displayName1.Substring(displayName1.IndexOf('\\') + 1);
-                     displayName1 = svif.callGetFullName(displayName1);
+                     displayName = displayName.Substring(displayName.IndexOf('\\') + 1);
+                     displayName = svif.callGetFullName(displayName);
                   }
                   // Two users resolving to the same display name share one key. The later stored
                   // name wins, and both rows map to it.
-                  biodbNames[displayName1] = (string)biodbnames[r];
-                  bioDBlist_list.Items.Add(displayName1);
+                  biodbNames[displayName] = biodbnames[r];
+                  bioDBlist_list.Items.Add(displayName);
                }
             }
             this.Cursor = oldCursor;
@@ -322,7 +308,6 @@ namespace FACons_Torritix
       private bool bioDBlistDoDelete()
       {
          int selected = bioDBlist_list.SelectedItems.Count;
-         int total = bioDBlist_list.Items.Count;
          if (selected == 0)
          {
             MessageBox.Show(svif.callTRL("Please select one or more users in the list"),
@@ -339,21 +324,21 @@ namespace FACons_Torritix
          // same SelectedItems collection.
          for (int r = 0; r < selected; r++)
          {
-            string displayName2 = bioDBlist_list.SelectedItems[r].ToString();
-            if (biodbNames.Contains(displayName2))
+            string displayName = bioDBlist_list.SelectedItems[r].ToString();
+            if (biodbNames.Contains(displayName))
             {
-               displayName2 = (string)biodbNames[displayName2];
+               displayName = (string)biodbNames[displayName];
             }
-            svif.callDeleteUserBioDB(displayName2);
+            svif.callDeleteUserBioDB(displayName);
          }
          // Removing a selected item shrinks SelectedItems. Walking from the last index down keeps
          // the lower indices on items not yet removed.
          for (int r = selected - 1; r >= 0; r--)
          {
-            string displayName3 = bioDBlist_list.SelectedItems[r].ToString();
-            bioDBlist_list.Items.Remove(displayName3);
+            string displayName = bioDBlist_list.SelectedItems[r].ToString();
+            bioDBlist_list.Items.Remove(displayName);
          }
-         svif.callCommitChanges(1);
+         svif.callCommitChanges((int)svif.CommitChangesType.Changed);
          return true;
       }
 
@@ -462,7 +447,7 @@ namespace FACons_Torritix
 
          progExlist_list.SelectionMode = SelectionMode.One;
          progExlist_list.Items.Clear();
-         ArrayList progex = svif.callReadConfigValueAL((uint)svif.reg.REG_DEVICENAMEEXCLUDE, (char)';');
+         ArrayList progex = svif.callReadConfigValueAL((uint)svif.reg.REG_DEVICENAMEEXCLUDE, ';');
          m_cur_disableOnProgList = m_ini_disableOnProgList = "";
          if (progex != null)
          {
@@ -602,7 +587,6 @@ namespace FACons_Torritix
       private bool progExlistDoApply()
       {
          bool b = false;
-         int total = progExlist_list.Items.Count;
 
          string s = formProgExListVar();
          if (s != m_ini_disableOnProgList)
@@ -1214,7 +1198,7 @@ namespace FACons_Torritix
          timerSecLevel.Stop();
          // No further confirmation starts while this one is answered or the slider is put back.
          m_confirmingSecurityLevel = m_confirmingSecurityLevel2 = true;
-         if ((m_cur_seclevel == 5 || m_cur_seclevel == 1) && !confirmKeep("Do you want to keep this security level?"))
+         if ((m_cur_seclevel == (int)svif.SecurityLevelType.Continuous || m_cur_seclevel == (int)svif.SecurityLevelType.Disabled) && !confirmKeep("Do you want to keep this security level?"))
             seclevel_trackBar.Value = seclevel2sliderpos(m_ini_seclevel);
          m_confirmingSecurityLevel = m_confirmingSecurityLevel2 = false;
       }
